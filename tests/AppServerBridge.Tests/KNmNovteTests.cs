@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
-using AppServerBridge;
 using Xunit;
 
 namespace AppServerBridge.Tests
@@ -38,13 +37,13 @@ namespace AppServerBridge.Tests
             this.standIn = standIn;
         }
 
-        private KNmNovte Connect(string user = "ana")
+        private KNmNovte Connect()
         {
             KNmNovte server = new KNmNovte();
             server.Set_Appserver("localhost", standIn.Port.ToString());
             object dataOut;
             string error;
-            Assert.Equal(0, server.ProgramLogin(new object[] { user, "clave" }, out dataOut, out error));
+            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             return server;
         }
 
