@@ -19,7 +19,7 @@ namespace AppServer
         public static ServiceHost Open(int port)
         {
             ServiceHost host = new ServiceHost(typeof(StandInService));
-            host.AddServiceEndpoint(typeof(IBridgeService), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IBridgeService), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + port + "/KNmNovteWCF");
             host.Open();
             return host;

@@ -10,12 +10,12 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     // Opens a session channel of contract T to the Kactus application server
-    // at net.tcp://host:port/KNmNovteWCF.
+    // at net.tcp://host:port/KNmNovteWCF, with transport security (encrypted, signed, Windows credentials).
     public class ServiceWrapper<T>
     {
         public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + host + ":" + port + "/KNmNovteWCF"));
             T channel = factory.CreateChannel();
             ((IClientChannel)channel).Open();
