@@ -1,17 +1,19 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
-using AppServer;
+using System.Threading;
 using Xunit;
 
 namespace AppServerBridge.Tests
 {
+    // Runs the stand-in application server as its own process, as a real one runs.
     public sealed class StandIn : IDisposable
     {
         public readonly int Port;
-        public ServiceHost Host;
+        private Process process;
 
         public StandIn()
         {
@@ -19,12 +21,28 @@ namespace AppServerBridge.Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Host = StandInService.Open(Port);
+            Start();
+        }
+
+        public void Start()
+        {
+            process = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppServer.exe"), Port.ToString())
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            ManualResetEvent listening = new ManualResetEvent(false);
+            process.OutputDataReceived += (sender, e) => listening.Set();
+            process.BeginOutputReadLine();
+            Assert.True(listening.WaitOne(30000));
+        }
+
+        public void Stop()
+        {
+            process.Kill();
+            process.WaitForExit();
         }
 
         public void Dispose()
         {
-            Host.Close();
+            Stop();
         }
     }
 
@@ -37,7 +55,7 @@ namespace AppServerBridge.Tests
             this.standIn = standIn;
         }
 
-        private KNmNovte Connect()
+        private static KNmNovte Connect(StandIn standIn)
         {
             KNmNovte server = new KNmNovte();
             server.Set_Appserver("localhost", standIn.Port.ToString());
@@ -72,7 +90,7 @@ namespace AppServerBridge.Tests
         [Fact]
         public void AppliesUpdatesThenListsAndFetchesThem()
         {
-            KNmNovte server = Connect();
+            KNmNovte server = Connect(standIn);
             int errorCount, recsOut;
             object ownerData = null;
             Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("EMPLEADOS", new byte[] { 1, 2, 3 }, -1, out errorCount, ref ownerData));
@@ -90,7 +108,7 @@ namespace AppServerBridge.Tests
         [Fact]
         public void UnknownProviderReachesTheHostAsComException()
         {
-            KNmNovte server = Connect();
+            KNmNovte server = Connect(standIn);
             int recsOut;
             object parameters = new object[] { 1 }, ownerData = null;
             COMException ex = Assert.Throws<COMException>(() => server.AS_GetRecords("NINGUNO", -1, out recsOut, 0, "", ref parameters, ref ownerData));
@@ -100,7 +118,7 @@ namespace AppServerBridge.Tests
         [Fact]
         public void ForwardsProviderRequests()
         {
-            KNmNovte server = Connect();
+            KNmNovte server = Connect(standIn);
             object ownerData = null, parameters = null;
             Assert.Equal("CARGOS", server.AS_GetParams("CARGOS", ref ownerData));
             Assert.Equal(1, server.AS_DataRequest("CARGOS", DBNull.Value));
@@ -114,7 +132,7 @@ namespace AppServerBridge.Tests
         [Fact]
         public void ForwardsKactusCalls()
         {
-            KNmNovte server = Connect();
+            KNmNovte server = Connect(standIn);
             object dataOut;
             string error;
             Assert.Equal(1, server.Generic(DBNull.Value, out dataOut));
@@ -134,21 +152,25 @@ namespace AppServerBridge.Tests
         [Fact]
         public void ReconnectsAndLogsInAgainAfterTheSessionIsLost()
         {
-            KNmNovte server = Connect();
-            KNmNovte other = Connect();
-            standIn.Host.Close();
-            object dataOut;
-            string error;
-            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
-            Assert.NotEmpty(error);
-            standIn.Host = StandInService.Open(standIn.Port);
+            // Its own stand-in: Mono's service host can drop a connection that comes right after two sessions close.
+            using (StandIn ownStandIn = new StandIn())
+            {
+                KNmNovte server = Connect(ownStandIn);
+                KNmNovte other = Connect(ownStandIn);
+                ownStandIn.Stop();
+                object dataOut;
+                string error;
+                Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+                Assert.NotEmpty(error);
+                ownStandIn.Start();
 
-            Assert.Throws<COMException>(() => other.Generic(new object[] { 1 }, out dataOut));
-            Assert.IsType<string>(server.AS_GetProviderNames());
-            Assert.Equal(1, other.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            other.Dispose();
-            server.Dispose();
-            Assert.Throws<COMException>(() => server.Generic(new object[] { 1 }, out dataOut));
+                Assert.Throws<COMException>(() => other.Generic(new object[] { 1 }, out dataOut));
+                Assert.IsType<string>(server.AS_GetProviderNames());
+                Assert.Equal(1, other.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                other.Dispose();
+                server.Dispose();
+                Assert.Throws<COMException>(() => server.Generic(new object[] { 1 }, out dataOut));
+            }
         }
     }
 }
