@@ -11,7 +11,7 @@ namespace AppServerBridge
     [Guid("ECC3181C-B579-4781-98A5-5284AC3E6EB5")]
     public interface IComAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(System.Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -33,8 +33,8 @@ namespace AppServerBridge
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmNovte()
         {
@@ -519,17 +519,17 @@ namespace AppServerBridge
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            com = new ServiceWrapper<AppServerBridge.ServiceReference.IBridgeService>(valueA, valueB)
+            com = new ServiceWrapper<AppServerBridge.ServiceReference.IBridgeService>(host, port)
                 .Channel;
         }
 
