@@ -29,7 +29,7 @@ namespace AppServerBridge
     [ProgId("KNmNovteBD.KNmNovte")]
     public class KNmNovte : IComAppServer, IAppServer, IDisposable
     {
-        private AppServerBridge.ServiceReference.IBridgeService com = null;
+        private IBridgeService com;
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
@@ -44,8 +44,7 @@ namespace AppServerBridge
         {
             try
             {
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (AS_ApplyUpdates != null) ? AS_ApplyUpdates : DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (FaultException ex)
             {
@@ -55,15 +54,13 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (AS_ApplyUpdates != null) ? AS_ApplyUpdates : DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (AS_ApplyUpdates != null) ? AS_ApplyUpdates : DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (Exception ex)
             {
@@ -80,7 +77,7 @@ namespace AppServerBridge
 
 
             object[] AcceptParams;
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
                 AcceptParams = (object[])Params;
             else
             {
@@ -403,8 +400,7 @@ namespace AppServerBridge
             try
             {
                 Object[] PRecibe = (object[])pDataIN;
-                int nRetorno = com.GenerarRMT(PRecibe);
-                return nRetorno;
+                return com.GenerarRMT(PRecibe);
             }
             catch (FaultException ex)
             {
@@ -529,7 +525,7 @@ namespace AppServerBridge
             g_host = host;
             g_port = port;
 
-            com = new ServiceWrapper<AppServerBridge.ServiceReference.IBridgeService>(host, port)
+            com = new ServiceWrapper<IBridgeService>(host, port)
                 .Channel;
         }
 
